@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace AtmoRemoteSample
+{
+    public partial class App : Application
+    {
+    }
+}
