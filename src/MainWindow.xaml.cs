@@ -201,10 +201,17 @@ namespace AtmoRemoteGui
                 txtStatus.Text += "No Profile selected";
                 return;
             }
-            device.UpdateData();
-            AddMessageToStatusTextBox(device.StartProgramOnDevice(lbPrograms.SelectedItem.ToString()));
-            device.UpdateData();
-            UpdateListView();
+            try
+            {
+                device.UpdateData();
+                AddMessageToStatusTextBox(device.StartProgramOnDevice(lbPrograms.SelectedItem.ToString()));
+                device.UpdateData();
+                UpdateListView();
+            }
+            catch (Exception ex)
+            {
+                AddMessageToStatusTextBox(ex.Message.ToString());
+            }
         }
 
         private void btnSyncTime_Click(object sender, RoutedEventArgs e)
